@@ -621,6 +621,17 @@ namespace TimeSpan1 {
 			}
 		}
 
+		private void ProcessEndTimeChange() {
+			if (this.savedEndTime!=this.EndTime) {
+				BeginUpdate();
+				// Editing the end changes the window's length, so the range becomes Custom and the
+				// start stays where it is.
+				comboBox1.Text = "Custom Dates";
+				this.selectedTime = TimeSpans.Custom;
+				EndUpdate();
+			}
+		}
+
 		private string FullTimeString(DateTime start, DateTime end) {
 			// The "t" format gives the short time of the current culture.
 			string answer = start.ToString("ddd, d MMM yyyy ") + start.ToString("t") + " - " + end.ToString("ddd, d MMM yyyy ") + end.ToString("t");
