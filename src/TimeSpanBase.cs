@@ -295,24 +295,24 @@ namespace TimeSpan1 {
 		public override string ToString () {
 			string answer;
 			switch (selectedTime) {
-				case TimeSpans.MostRecent:
-				case TimeSpans.Custom:
+				case TimeSpans.Today:
+				case TimeSpans.Day:
 					if ((this.StartTime.TimeOfDay==new TimeSpan(0))) {
 						answer = this.StartTime.ToString("dddd, d MMM yyyy");
 					} else {
 						answer = this.FullTimeString(this.StartTime,this.EndTime);
 					}
 					break;
-				case TimeSpans.Today:
-				case TimeSpans.Day:
+				case TimeSpans.ThisWeek:
+				case TimeSpans.Week:
 					if (this.StartTime.TimeOfDay==new TimeSpan(0)) {
 						answer = this.StartTime.ToString("ddd, d MMM yyyy") + " - " + this.StartTime.AddDays(6).ToString("ddd, d MMM yyyy");
 					} else {
 						answer = this.FullTimeString(this.StartTime,this.EndTime);
 					}
 					break;
-				case TimeSpans.ThisWeek:
-				case TimeSpans.Week:
+				case TimeSpans.ThisMonth:
+				case TimeSpans.Month:
 					if ((this.StartTime.TimeOfDay == new TimeSpan(0))&&(this.StartTime.Day==1)) {
 						answer = this.StartTime.ToString("MMMM, yyyy");
 					} else if (this.StartTime.TimeOfDay == new TimeSpan(0)) {
@@ -321,8 +321,8 @@ namespace TimeSpan1 {
 						answer = this.FullTimeString(this.StartTime,this.EndTime);
 					}
 					break;
-				case TimeSpans.ThisMonth:
-				case TimeSpans.Month:
+				case TimeSpans.ThisYear:
+				case TimeSpans.Year:
 					if ((this.StartTime.TimeOfDay == new TimeSpan(0))&&(this.StartTime.DayOfYear==1)) {
 						answer = this.StartTime.ToString("yyyy");
 					} else if (this.StartTime.TimeOfDay == new TimeSpan(0)) {
@@ -331,7 +331,8 @@ namespace TimeSpan1 {
 						answer = this.FullTimeString(this.StartTime,this.EndTime);
 					}
 					break;
-				case TimeSpans.ThisYear:
+				case TimeSpans.MostRecent:
+				case TimeSpans.Custom:
 				default:
 					answer = this.FullTimeString(this.StartTime,this.EndTime);
 					break;

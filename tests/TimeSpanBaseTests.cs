@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.Threading;
 using System.Windows.Forms;
 using TimeSpan1;
 using Xunit;
@@ -268,5 +270,22 @@ namespace TimeSpan1.Tests {
 			Assert.Equal(1, changes);
 		}
 
+		[Fact]
+		public void ToStringDescribesEachKind() {
+			Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+			span.SetSpan(new DateTime(2024, 3, 4), new DateTime(2024, 3, 5));
+			Choose("Day");
+			Assert.Equal("Monday, 4 Mar 2024", span.ToString());
+			span.SetSpan(new DateTime(2024, 3, 1), new DateTime(2024, 3, 2));
+			Choose("Week");
+			Assert.Equal("Fri, 1 Mar 2024 - Thu, 7 Mar 2024", span.ToString());
+			span.SetSpan(new DateTime(2024, 1, 1), new DateTime(2024, 1, 2));
+			Choose("Month");
+			Assert.Equal("January, 2024", span.ToString());
+			Choose("Year");
+			Assert.Equal("2024", span.ToString());
+			span.SetSpan(new DateTime(2024, 3, 1), new DateTime(2024, 3, 15));
+			Assert.Equal("Fri, 1 Mar 2024 00:00 - Fri, 15 Mar 2024 00:00", span.ToString());
+		}
 	}
 }
