@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Threading;
 using System.Windows.Forms;
-using TimeSpan1;
 using Xunit;
 
 namespace TimeSpan1.Tests {
@@ -16,13 +15,14 @@ namespace TimeSpan1.Tests {
 		private ComboBox kinds = new ComboBox();
 		private TimeSpanBase span;
 		private int changes;
+		private CultureInfo culture = Thread.CurrentThread.CurrentCulture;
 
 		private static readonly DateTime t1 = new DateTime(2024, 3, 1, 8, 0, 0);
 		private static readonly DateTime t2 = new DateTime(2024, 3, 2, 9, 0, 0);
 		private static readonly DateTime t3 = new DateTime(2024, 3, 4, 10, 0, 0);
 		private static readonly DateTime t4 = new DateTime(2024, 3, 7, 11, 0, 0);
 
-		// A picker whose KeyPress can be raised as a key typed into it raises it.
+		// A picker that raises KeyPress for a key, as typing it into the picker does.
 		private class Picker : DateTimePicker {
 			public void Press(Keys key) {
 				OnKeyPress(new KeyPressEventArgs((char) key));
@@ -37,6 +37,7 @@ namespace TimeSpan1.Tests {
 		}
 
 		public void Dispose() {
+			Thread.CurrentThread.CurrentCulture = culture;
 			form.Dispose();
 		}
 
