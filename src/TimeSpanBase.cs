@@ -39,9 +39,11 @@ namespace TimeSpan1 {
 			TsDecrFrom.Click+=new EventHandler(MoveBackwards);
 			TsIncrTo.Click+=new EventHandler(MoveForwards);
 			// The pickers start at their full limits, so the initial window is everything the
-			// control can show.
+			// control can show. The update records them as the saved pair.
+			BeginUpdate();
 			FromDate.Value = DateTimePicker.MinimumDateTime;
 			ToDate.Value = DateTimePicker.MaximumDateTime;
+			EndUpdate(true);
 		}
 
 		public TimeSpanBase(System.Windows.Forms.Control Parent,System.Windows.Forms.DateTimePicker FromDatePicker,System.Windows.Forms.DateTimePicker ToDatePicker,System.Windows.Forms.Button DecrFromButton,System.Windows.Forms.Button IncrToButton,System.Windows.Forms.ComboBox SelectTimeBox,ToolTip ToolTip)
@@ -57,8 +59,10 @@ namespace TimeSpan1 {
 			InitializeComponent();
 			DecrFrom.Click+=new EventHandler(MoveBackwards);
 			IncrTo.Click+=new EventHandler(MoveForwards);
+			BeginUpdate();
 			FromDate.Value = DateTimePicker.MinimumDateTime;
 			ToDate.Value = DateTimePicker.MaximumDateTime;
+			EndUpdate(true);
 		}
 
 		#endregion
@@ -68,10 +72,10 @@ namespace TimeSpan1 {
 		public DateTime[] TimeRange {
 			set {
 				BeginUpdate();
-				// A one-element array carries no usable range, so the window falls back to the
+				// An empty or one-element array carries no usable range, so the window falls back to the
 				// picker limits. Any other array is copied and sorted, so the caller's array is
 				// never kept or reordered.
-				if (value.GetUpperBound(0)==0) {
+				if (value.GetUpperBound(0)<=0) {
 					// Use MinDateTime and MaxDateTime to allow Previous and Next buttons to work for ranges including
 					// MinDateTime or MaxDateTime with Windows Vista which enforces the actual bounds
 					this.times = new DateTime[]{DateTimePicker.MinDateTime,DateTimePicker.MaxDateTime};
@@ -79,6 +83,11 @@ namespace TimeSpan1 {
 					this.times = new DateTime[value.Length];
 					value.CopyTo(this.times,0);
 					Array.Sort(this.times);
+				}
+				// Most Recent's indexes point into the old times, so the kind falls back to Custom
+				// unless the list text below reapplies Most Recent to the new times.
+				if (this.selectedTime == TimeSpans.MostRecent) {
+					this.selectedTime = TimeSpans.Custom;
 				}
 				// The current selection text is kept before the list is rebuilt. Clearing the
 				// items would otherwise lose it.

@@ -65,6 +65,9 @@ namespace TimeSpan1.Tests {
 			Assert.Equal("All", kinds.Text);
 			Assert.False(previous.Enabled);
 			Assert.False(next.Enabled);
+			fromDate.Focus();
+			kinds.Focus();
+			Assert.Equal(DateTimePicker.MaximumDateTime, toDate.Value);
 		}
 
 		[Fact]
@@ -168,6 +171,12 @@ namespace TimeSpan1.Tests {
 			previous.PerformClick();
 			previous.PerformClick();
 			AssertWindow(t1.AddTicks(1), t2, TimeSpans.MostRecent);
+			Choose("Most Recent");
+			next.PerformClick();
+			span.TimeRange = new DateTime[] {t1, t2};
+			previous.PerformClick();
+			Assert.Equal(t3.AddTicks(1), toDate.Value);
+			Assert.Equal(TimeSpans.Custom, span.TimeSpanType);
 		}
 
 		[Fact]
@@ -223,6 +232,9 @@ namespace TimeSpan1.Tests {
 			Assert.False(kinds.Items.Contains("Most Recent"));
 			Assert.Equal(t2, toDate.Value);
 			span.TimeRange = new DateTime[] {t3};
+			Assert.Equal(DateTimePicker.MinDateTime, fromDate.Value);
+			Assert.Equal(DateTimePicker.MaxDateTime, toDate.Value);
+			span.TimeRange = new DateTime[0];
 			Assert.Equal(DateTimePicker.MinDateTime, fromDate.Value);
 			Assert.Equal(DateTimePicker.MaxDateTime, toDate.Value);
 		}
