@@ -663,19 +663,19 @@ namespace TimeSpan1 {
 				// Enter moves focus to the other picker instead of closing the form. Focus loss
 				// then triggers the change handlers.
 				case (char) (System.Windows.Forms.Keys.Enter):
-					if (sender == (Object) FromDate) {
+					if (sender == FromDate) {
 						this.ToDate.Select();
-					} else if (sender == (Object) ToDate) {
+					} else if (sender == ToDate) {
 						this.FromDate.Select();
 					}
 					e.Handled=true;
 					break;
 				case (char) (System.Windows.Forms.Keys.Escape):
-					if (sender == (Object) FromDate) {
+					if (sender == FromDate) {
 						// Escape restores the last committed value, which undoes the uncommitted
 						// edit.
 						this.StartTime = this.savedStartTime;
-					} else if (sender == (Object) ToDate) {
+					} else if (sender == ToDate) {
 						this.EndTime = this.savedEndTime;
 					}
 					e.Handled=true;
