@@ -306,7 +306,7 @@ namespace TimeSpan1 {
 			switch (selectedTime) {
 				case TimeSpans.Today:
 				case TimeSpans.Day:
-					if ((this.StartTime.TimeOfDay==new TimeSpan(0))) {
+					if ((this.StartTime.TimeOfDay==TimeSpan.Zero)) {
 						answer = this.StartTime.ToString("dddd, d MMM yyyy");
 					} else {
 						answer = this.FullTimeString(this.StartTime,this.EndTime);
@@ -314,7 +314,7 @@ namespace TimeSpan1 {
 					break;
 				case TimeSpans.ThisWeek:
 				case TimeSpans.Week:
-					if (this.StartTime.TimeOfDay==new TimeSpan(0)) {
+					if (this.StartTime.TimeOfDay==TimeSpan.Zero) {
 						answer = this.StartTime.ToString("ddd, d MMM yyyy") + " - " + this.StartTime.AddDays(6).ToString("ddd, d MMM yyyy");
 					} else {
 						answer = this.FullTimeString(this.StartTime,this.EndTime);
@@ -322,9 +322,9 @@ namespace TimeSpan1 {
 					break;
 				case TimeSpans.ThisMonth:
 				case TimeSpans.Month:
-					if ((this.StartTime.TimeOfDay == new TimeSpan(0))&&(this.StartTime.Day==1)) {
+					if ((this.StartTime.TimeOfDay == TimeSpan.Zero)&&(this.StartTime.Day==1)) {
 						answer = this.StartTime.ToString("MMMM, yyyy");
-					} else if (this.StartTime.TimeOfDay == new TimeSpan(0)) {
+					} else if (this.StartTime.TimeOfDay == TimeSpan.Zero) {
 						answer = DaysTimeString(this.StartTime,this.EndTime);
 					} else {
 						answer = this.FullTimeString(this.StartTime,this.EndTime);
@@ -332,9 +332,9 @@ namespace TimeSpan1 {
 					break;
 				case TimeSpans.ThisYear:
 				case TimeSpans.Year:
-					if ((this.StartTime.TimeOfDay == new TimeSpan(0))&&(this.StartTime.DayOfYear==1)) {
+					if ((this.StartTime.TimeOfDay == TimeSpan.Zero)&&(this.StartTime.DayOfYear==1)) {
 						answer = this.StartTime.ToString("yyyy");
-					} else if (this.StartTime.TimeOfDay == new TimeSpan(0)) {
+					} else if (this.StartTime.TimeOfDay == TimeSpan.Zero) {
 						answer = DaysTimeString(this.StartTime,this.EndTime);
 					} else {
 						answer = this.FullTimeString(this.StartTime,this.EndTime);
