@@ -403,7 +403,7 @@ namespace TimeSpan1 {
 				BeginUpdate();
 				if (this.comboBox1.Text.Equals("Today")) {
 					// Today runs from midnight to the next midnight, and the end is exclusive.
-					this.SetSpan(DateTime.Today,DateTime.Today.AddDays(1));;
+					this.SetSpan(DateTime.Today,DateTime.Today.AddDays(1));
 					this.selectedTime=TimeSpans.Today;
 					SetBackwardToolTip("Previous Day");
 					SetForwardToolTip("Next Day");
