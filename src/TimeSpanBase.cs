@@ -644,18 +644,14 @@ namespace TimeSpan1 {
 
 		private string FullTimeString(DateTime start, DateTime end) {
 			// The "t" format gives the short time of the current culture.
-			string answer = start.ToString("ddd, d MMM yyyy ") + start.ToString("t") + " - " + end.ToString("ddd, d MMM yyyy ") + end.ToString("t");
-			return answer;
+			return start.ToString("ddd, d MMM yyyy ") + start.ToString("t") + " - " + end.ToString("ddd, d MMM yyyy ") + end.ToString("t");
 		}
 
 		private string DaysTimeString(DateTime start, DateTime end) {
-			string answer;
 			// The end is exclusive. Stepping back one tick shows the last included day, so 1 to 8
 			// March reads as 1 to 7 March.
-			TimeSpan decrement = new TimeSpan(-1);
-			end = end.Add(decrement);
-			answer = start.ToString("ddd, d MMM yyyy") + " - " + end.ToString("ddd, d MMM yyyy"); 
-			return answer;
+			end = end.Add(new TimeSpan(-1));
+			return start.ToString("ddd, d MMM yyyy") + " - " + end.ToString("ddd, d MMM yyyy"); 
 		}
 
 		private void TimeKeyPress(Object sender,System.Windows.Forms.KeyPressEventArgs e) {
